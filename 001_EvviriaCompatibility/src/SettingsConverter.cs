@@ -529,6 +529,7 @@ namespace Evviria.Compatibility
             cv_convfuncs.Add("<header><position><even>", ConvertHeaderPositionEven);
             cv_convfuncs.Add("<header><position><odd>", ConvertHeaderPositionOdd);
             cv_convfuncs.Add("<footer><position><even>", ConvertFooterPositionEven);
+            cv_convfuncs.Add("<footer><position><odd>", ConvertFooterPositionOdd);
             cv_convfuncs.Add("<header><font>", ConvertHeaderFont);
             cv_convfuncs.Add("<footer><font>", ConvertFooterFont);
             cv_convfuncs.Add("<header><color>", ConvertHeaderFontColor);
@@ -1617,7 +1618,7 @@ namespace Evviria.Compatibility
                 return (int)(Enumeration.FONT.COURIER_BOLD_OBLIQUE);
 
             ReportConversionInfo(NoConversionFor + " font " + val + ". Using Helvetica");
-            return (int)(Enumeration.FONT.TIMES_ROMAN);
+            return (int)(Enumeration.FONT.HELVETICA);
         }
 
         private void ConvertHeaderFont(string val)
@@ -1639,7 +1640,7 @@ namespace Evviria.Compatibility
             // m/d
             if (val.Equals("m/d"))
             {
-                return "%#m/d";
+                return "%#m/%#d";
             }
             // m/d/yy
             if (val.Equals("m/d/yy"))

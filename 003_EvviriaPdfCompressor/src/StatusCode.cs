@@ -1,0 +1,14 @@
+namespace Evviria.PdfCompressor
+{
+    /// <summary>
+    /// What every engine entry point returns.
+    /// </summary>
+    public enum StatusCode
+    {
+        Success = 0,
+        InvalidArgument = 1,
+        FileNotFound = 2,
+        OutOfMemory = 3,
+        JobFailed = 4
+    }
+}
