@@ -8,7 +8,6 @@ namespace Evviria.PdfCompressor
         Success = 0,
         InvalidArgument = 1,
         FileNotFound = 2,
-        OutOfMemory = 3,
         JobFailed = 4
     }
 }

@@ -13,7 +13,7 @@
 #include <strings.h>
 #include <sys/stat.h>
 
-enum { Success = 0, InvalidArgument = 1, FileNotFound = 2, OutOfMemory = 3, JobFailed = 4 };
+enum { Success = 0, InvalidArgument = 1, FileNotFound = 2, JobFailed = 4 };
 
 typedef void (*ProgressCallback)(int core, const uint16_t *message);
 
