@@ -669,7 +669,7 @@ namespace Evviria.Compatibility
                 // message.
                 if (cv_convfuncs.ContainsKey(setting.Key.ToLowerInvariant()))
                 {
-                    cv_convfuncs[setting.Key].Invoke(setting.Value);
+                    cv_convfuncs[setting.Key.ToLowerInvariant()].Invoke(setting.Value);
                 }
                 else if (!setting.Key.Equals("-config") &&
                          !setting.Key.Equals("<barzone>") &&
@@ -680,7 +680,7 @@ namespace Evviria.Compatibility
                          !setting.Key.Contains("<upload>") &&
                          !setting.Key.Contains("<download>"))
                 {
-                    if (cv_inconvertible.ContainsKey(setting.Key))
+                    if (cv_inconvertible.ContainsKey(setting.Key.ToLowerInvariant()))
                     {
                         ReportConversionInfo("Ignoring flag " + setting.Key + " for " + cv_inconvertible[setting.Key.ToLowerInvariant()] + ". " + NoConversion);
                     }
@@ -1164,9 +1164,9 @@ namespace Evviria.Compatibility
             }
 
             nowtime = nowtime.AddHours(clostestTime.Hours).AddMinutes(clostestTime.Minutes);
-            // Adds the difference between the UTC hour and the local hour, which corrects the
-            // start time from local time to UTC.
-            nowtime = nowtime.AddHours(DateTime.UtcNow.Hour - DateTime.Now.Hour);
+            // Subtracts the local offset from UTC, which corrects the start time from local time
+            // to UTC.
+            nowtime = nowtime.Subtract(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now));
             var timeuntil = nowtime.Subtract(basetime);
             // The start is whole seconds since 1970-01-01 UTC. The duration is in whole minutes,
             // so 09:00 to 10:30 gives 90.
@@ -1191,7 +1191,7 @@ namespace Evviria.Compatibility
             {
                 sh = 0;
             }
-            if (ss.Trim().Equals("PM"))
+            if (ss.Trim().Equals("PM") && sh != 12)
             {
                 sh += 12;
             }
@@ -1202,7 +1202,7 @@ namespace Evviria.Compatibility
             {
                 eh = 0;
             }
-            if (es.Trim().Equals("PM"))
+            if (es.Trim().Equals("PM") && eh != 12)
             {
                 eh += 12;
             }
@@ -2098,8 +2098,8 @@ namespace Evviria.Compatibility
             for (int i = 0; i < padcoords.Length; i++)
             {
                 var lastDot = padcoords[i].LastIndexOf('.');
-                var lastDigitPos = Math.Min(lastDot + 4, lastDot);
-                padcoords[i] = padcoords[i].Remove(lastDigitPos);
+                var lastDigitPos = lastDot < 0 ? padcoords[i].Length : Math.Min(lastDot + 4, padcoords[i].Length);
+                padcoords[i] = padcoords[i].Substring(0, lastDigitPos);
             }
             settings.imageproc.PadLeft = padcoords[0];
             settings.imageproc.PadTop = padcoords[1];

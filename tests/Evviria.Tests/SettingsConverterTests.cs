@@ -225,6 +225,7 @@ namespace Evviria.Tests
                 "<header><font>Fancy-Script</font><stype><date><odd>m/d</odd></date></stype></header>" +
                 "<footer><position><even><left/></even><odd><right/></odd></position><stype><custom><odd>Case</odd></custom></stype></footer>" +
                 "<bates><prefix>AB</prefix><location>footer</location></bates>" +
+                "<Deskew>auto</Deskew><crop><padbox>0.5 1.25 2 0.12345</padbox></crop>" +
                 "<viewerpref><fitwindow>true</fitwindow><centerwindow>false</centerwindow><displaytitle>true</displaytitle>" +
                 "<menubar>true</menubar><toolbar>false</toolbar><windowui>true</windowui><pagemode>FullScreen</pagemode><pagelayout>OneColumn</pagelayout></viewerpref>" +
                 "</config>");
@@ -241,6 +242,34 @@ namespace Evviria.Tests
                         Enumeration.ViewerLayoutFlags.SHOW_TOOLBAR | Enumeration.ViewerLayoutFlags.OPEN_DISPLAY_MODE_FULL_SCREEN;
             Assert.Equal(((int)flags).ToString(), entry["viewerLayout"]);
             Assert.Equal(Value(Enumeration.PageLayoutType.COLUMN_LAYOUT), entry["pageLayout"]);
+            Assert.Equal("1", entry["deskew"]);
+            Assert.Equal(new[] { "0.5", "1.25", "2", "0.123" },
+                new[] { "Left", "Top", "Right", "Bottom" }.Select(side => entry["preprocPadding" + side]));
+        }
+
+        [Fact]
+        public void ScheduleStartsAtTheLocalSlotOfTheDayInUtc()
+        {
+            // A zone whose date is not today's UTC date at this hour.
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Hour >= 10 ? "Pacific/Kiritimati" : "Etc/GMT+12");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var days = String.Join(" ", Enum.GetNames(typeof(DayOfWeek)).Select(day => day + " 12:00PM-01:30PM"));
+                var config = temp.Write("schedule.xml", "<config><schedule>" + days + "</schedule></config>");
+                Assert.True(converter.ImportCVBatchSettings("cvcompress.exe -in /data/in -dir -config \"" + config + "\""));
+
+                var entry = Assert.Single(Export());
+                var start = DateTime.UtcNow.Date.AddHours(12) - TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+                Assert.Equal(((int)(start - new DateTime(1970, 1, 1)).TotalSeconds).ToString(), entry["schedStart"]);
+                Assert.Equal("90", entry["schedDuration"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]
