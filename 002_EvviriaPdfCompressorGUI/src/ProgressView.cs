@@ -36,8 +36,8 @@ namespace Evviria.PdfCompressor.GUI
             set
             {
                 // The handler is detached from the previous engine so a swapped-out engine no
-                // longer updates this view. Assigning the same engine again skips the detach.
-                if (_engine != null && _engine != value)
+                // longer updates this view, and the same engine assigned again is not handled twice.
+                if (_engine != null)
                 {
                     _engine.JobProgressChanged -= new JobProgressChangedHandler(_engine_JobProgressChanged);
                 }
@@ -93,12 +93,14 @@ namespace Evviria.PdfCompressor.GUI
         {
             // The view passes focus on to the previous control in tab order, so it never holds
             // keyboard focus itself.
-            if (GetNextControl(this, false) != null)
-                GetNextControl(this, false).Focus();
+            if (Parent.GetNextControl(this, false) != null)
+                Parent.GetNextControl(this, false).Focus();
         }
 
         private void UpdateView(JobProgressEventArgs progressEventArgs)
         {
+            this.SuspendLayout();
+            this.BeginUpdate();
             try
             {
                 lock (_theLock)
@@ -111,15 +113,11 @@ namespace Evviria.PdfCompressor.GUI
                         return;
                     }
 
-                    // A message equal to the last one for this core changes nothing, so the row is
-                    // not redrawn.
+                    // A message equal to the last one for this core changes nothing in the row.
                     if (progressEventArgs.Message == _progressStrings[progressEventArgs.Core])
                         return;
 
                     _progressStrings[progressEventArgs.Core] = progressEventArgs.Message;
-
-                    this.SuspendLayout();
-                    this.BeginUpdate();
 
                     int core = progressEventArgs.Core;
                     var item = this.Items[core];
