@@ -927,10 +927,10 @@ namespace Evviria.Compatibility
             }
             else if (args[1].Equals("2"))
             {
-                var ownerencpw2 = Encryption.SetEncryptedPassword((int)PdfCompressorSettings.SecuritySettings.PasswordType.OUTPUT_OWNER, args[2]);
+                var ownerencpw = Encryption.SetEncryptedPassword((int)PdfCompressorSettings.SecuritySettings.PasswordType.OUTPUT_OWNER, args[2]);
                 var userencpw = Encryption.SetEncryptedPassword((int)PdfCompressorSettings.SecuritySettings.PasswordType.OUTPUT_USER, args[3]);
                 settings.security.NeedPermPass = "1";
-                settings.security.OutputOwnerPassword = Enquote(ownerencpw2);
+                settings.security.OutputOwnerPassword = Enquote(ownerencpw);
                 settings.security.NeedOpenPass = "1";
                 settings.security.OutputUserPassword = Enquote(userencpw);
                 cvaccess = Int32.Parse(args[4]);
@@ -1031,8 +1031,8 @@ namespace Evviria.Compatibility
         {
             // The legacy opacity is a fraction, and the new value is a percentage of transparency.
             // For example 0.25 opacity gives 100 - 25 = 75. Single.Parse uses the current culture.
-            var t = Single.Parse(val);
-            settings.annotations.WatermarkTransparency = (100 - ((int)(t * 100))).ToString();
+            var opacity = Single.Parse(val);
+            settings.annotations.WatermarkTransparency = (100 - ((int)(opacity * 100))).ToString();
         }
 
         private void ConvertTitle(string val)
@@ -1072,25 +1072,25 @@ namespace Evviria.Compatibility
         {
             ReportConversionWarning("Converted SOLNELIN schedule may differ from original");
             settings.general.IsScheduled = "1";
-            var l = val.Split(new []{' ', '\t', '\n'}, StringSplitOptions.RemoveEmptyEntries);
+            var words = val.Split(new []{' ', '\t', '\n'}, StringSplitOptions.RemoveEmptyEntries);
             SortedSet<DayOfWeek> days = new SortedSet<DayOfWeek>(); 
             // Even positions hold day names and odd positions hold time ranges. Unknown day names
             // are ignored.
-            for (int i = 0; i < l.Length; i += 2)
+            for (int i = 0; i < words.Length; i += 2)
             {
-                if (l[i].Equals("Sunday"))
+                if (words[i].Equals("Sunday"))
                     days.Add(DayOfWeek.Sunday);
-                else if (l[i].Equals("Monday"))
+                else if (words[i].Equals("Monday"))
                     days.Add(DayOfWeek.Monday);
-                else if (l[i].Equals("Tuesday"))
+                else if (words[i].Equals("Tuesday"))
                     days.Add(DayOfWeek.Tuesday);
-                else if (l[i].Equals("Wednesday"))
+                else if (words[i].Equals("Wednesday"))
                     days.Add(DayOfWeek.Wednesday);
-                else if (l[i].Equals("Thursday"))
+                else if (words[i].Equals("Thursday"))
                     days.Add(DayOfWeek.Thursday);
-                else if (l[i].Equals("Friday"))
+                else if (words[i].Equals("Friday"))
                     days.Add(DayOfWeek.Friday);
-                else if (l[i].Equals("Saturday"))
+                else if (words[i].Equals("Saturday"))
                     days.Add(DayOfWeek.Saturday);
             }
             // One day means weekly (7) and all seven means daily (1). Any other count leaves the
@@ -1110,8 +1110,8 @@ namespace Evviria.Compatibility
             var nowtime = nowtimeUTC.Subtract(new TimeSpan(nowtimeUTC.Hour, nowtimeUTC.Minute, nowtimeUTC.Second));
             var nextday = DateTime.Today.DayOfWeek;
             var duration = new TimeSpan();
-            var clostestTime = new TimeSpan(23, 59, 0);
-            var daydiff = 7;
+            var closestTime = new TimeSpan(23, 59, 0);
+            var nextdaydiff = 7;
             // Finds the nearest scheduled day counted forward from today, from 0 to 6 days away.
             // For today, the earliest slot is kept, starting from a latest candidate of 23:59.
             foreach (var d in days)
@@ -1119,22 +1119,22 @@ namespace Evviria.Compatibility
                 var day_diff = (int)d - (int)nowtime.DayOfWeek;
                 if (day_diff < 0)
                     day_diff = 7 + day_diff;
-                if (day_diff < daydiff)
+                if (day_diff < nextdaydiff)
                 {
                     nextday = d;
-                    daydiff = day_diff;
+                    nextdaydiff = day_diff;
                 }
                 if (day_diff == 0)
                 {
-                    for (int i = 1; i < l.Length; i += 2)
+                    for (int i = 1; i < words.Length; i += 2)
                     {
-                        if (l[i - 1].Trim().Equals(nextday.ToString()))
+                        if (words[i - 1].Trim().Equals(nextday.ToString()))
                         {
                             TimeSpan spanStart, spanEnd;
-                            GetCVJobTimeSpans(l[i], out spanStart, out spanEnd);
-                            if (spanStart.CompareTo(clostestTime) < 0)
+                            GetCVJobTimeSpans(words[i], out spanStart, out spanEnd);
+                            if (spanStart.CompareTo(closestTime) < 0)
                             {
-                                clostestTime = spanStart;
+                                closestTime = spanStart;
                                 duration = spanEnd.Subtract(spanStart);
                             }
                         }
@@ -1149,21 +1149,21 @@ namespace Evviria.Compatibility
                 nowtime = nowtime.AddDays(7 - (nowtime.DayOfWeek - nextday));
             // Looks at the slots of the chosen day. A slot is taken only if it starts earlier than
             // the one already found.
-            for (int i = 1; i < l.Length; i += 2)
+            for (int i = 1; i < words.Length; i += 2)
             {
-                if (l[i - 1].Trim().Equals(nextday.ToString()))
+                if (words[i - 1].Trim().Equals(nextday.ToString()))
                 {
                     TimeSpan spanStart, spanEnd;
-                    GetCVJobTimeSpans(l[i], out spanStart, out spanEnd);
-                    if (spanStart.CompareTo(clostestTime) < 0)
+                    GetCVJobTimeSpans(words[i], out spanStart, out spanEnd);
+                    if (spanStart.CompareTo(closestTime) < 0)
                     {
-                        clostestTime = spanStart;
+                        closestTime = spanStart;
                         duration = spanEnd.Subtract(spanStart);
                     }
                 }
             }
 
-            nowtime = nowtime.AddHours(clostestTime.Hours).AddMinutes(clostestTime.Minutes);
+            nowtime = nowtime.AddHours(closestTime.Hours).AddMinutes(closestTime.Minutes);
             // Subtracts the local offset from UTC, which corrects the start time from local time
             // to UTC.
             nowtime = nowtime.Subtract(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now));
@@ -1181,12 +1181,12 @@ namespace Evviria.Compatibility
         /// </summary>
         private void GetCVJobTimeSpans(string cvtimespan, out TimeSpan start, out TimeSpan end)
         {
-            var t = cvtimespan.Split('-');
+            var times = cvtimespan.Split('-');
             // Substring(5) is everything after "hh:mm", so the AM or PM marker, with any spaces,
             // is read by trimming it.
-            var ss = t[0].Substring(5);
-            var sh = Int32.Parse(t[0].Substring(0, 2));
-            var sm = Int32.Parse(t[0].Substring(3, 2));
+            var ss = times[0].Substring(5);
+            var sh = Int32.Parse(times[0].Substring(0, 2));
+            var sm = Int32.Parse(times[0].Substring(3, 2));
             if (ss.Trim().Equals("AM") && sh == 12)
             {
                 sh = 0;
@@ -1195,9 +1195,9 @@ namespace Evviria.Compatibility
             {
                 sh += 12;
             }
-            var es = t[1].Substring(5);
-            var eh = Int32.Parse(t[1].Substring(0, 2));
-            var em = Int32.Parse(t[1].Substring(3, 2));
+            var es = times[1].Substring(5);
+            var eh = Int32.Parse(times[1].Substring(0, 2));
+            var em = Int32.Parse(times[1].Substring(3, 2));
             if (es.Trim().Equals("AM") && eh == 12)
             {
                 eh = 0;
@@ -1500,26 +1500,22 @@ namespace Evviria.Compatibility
 
         private void ConvertHeaderPositionEven(string val)
         {
-            var pos = ConvertHeaderFooterPosition(val);
-            settings.annotations.HeaderPosEven = pos.ToString();
+            settings.annotations.HeaderPosEven = ConvertHeaderFooterPosition(val).ToString();
         }
 
         private void ConvertHeaderPositionOdd(string val)
         {
-            var pos = ConvertHeaderFooterPosition(val);
-            settings.annotations.HeaderPosOdd = pos.ToString();
+            settings.annotations.HeaderPosOdd = ConvertHeaderFooterPosition(val).ToString();
         }
 
         private void ConvertFooterPositionEven(string val)
         {
-            var pos = ConvertHeaderFooterPosition(val);
-            settings.annotations.FooterPosEven = pos.ToString();
+            settings.annotations.FooterPosEven = ConvertHeaderFooterPosition(val).ToString();
         }
 
         private void ConvertFooterPositionOdd(string val)
         {
-            var pos = ConvertHeaderFooterPosition(val);
-            settings.annotations.FooterPosOdd = pos.ToString();
+            settings.annotations.FooterPosOdd = ConvertHeaderFooterPosition(val).ToString();
         }
 
         private void ConvertHeaderTextEven(string val)
@@ -1557,20 +1553,17 @@ namespace Evviria.Compatibility
             int red = Int32.Parse(colors[0]);
             int green = Int32.Parse(colors[1]);
             int blue = Int32.Parse(colors[2]);
-            int int_color = (((0 | blue) << 8) | green) << 8 | red;
-            return int_color;
+            return (((0 | blue) << 8) | green) << 8 | red;
         }
 
         private void ConvertHeaderFontColor(string val)
         {
-            var color = ConvertColor(val);
-            settings.annotations.HeaderFontColor = color.ToString();
+            settings.annotations.HeaderFontColor = ConvertColor(val).ToString();
         }
 
         private void ConvertFooterFontColor(string val)
         {
-            var color = ConvertColor(val);
-            settings.annotations.FooterFontColor = color.ToString();
+            settings.annotations.FooterFontColor = ConvertColor(val).ToString();
         }
 
         private void ConvertHeaderFontSize(string val)
@@ -1784,11 +1777,11 @@ namespace Evviria.Compatibility
         /// </summary>
         private string ConcatFileList()
         {
-            var t = cvsettings["-lst"];
+            var listpath = cvsettings["-lst"];
             var filelisting = "";
             try
             {
-                using (var reader = new System.IO.StreamReader(t.Trim('"')))
+                using (var reader = new System.IO.StreamReader(listpath.Trim('"')))
                 {
                     string line;
                     while ((line = reader.ReadLine()) != null)
@@ -1859,12 +1852,12 @@ namespace Evviria.Compatibility
                 return;
             }
 
-            var o = val.Trim('"');
-            if (o.EndsWith(".pdf"))
+            var outpath = val.Trim('"');
+            if (outpath.EndsWith(".pdf"))
             {
                 settings.output.Rename = "1";
-                settings.output.RenameTemplate = Enquote(System.IO.Path.GetFileNameWithoutExtension(o));
-                val = Enquote(System.IO.Path.GetDirectoryName(o));
+                settings.output.RenameTemplate = Enquote(System.IO.Path.GetFileNameWithoutExtension(outpath));
+                val = Enquote(System.IO.Path.GetDirectoryName(outpath));
             }
             settings.output.Path = val;
         }
@@ -1931,8 +1924,8 @@ namespace Evviria.Compatibility
         /// </summary>
         private void ConvertOnSuccess(string val)
         {
-            var l = val.Split(new []{' ', '\t', '\n'}, StringSplitOptions.RemoveEmptyEntries);
-            if (l.Length == 1)
+            var words = val.Split(new []{' ', '\t', '\n'}, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 1)
             {
                 if (val.Equals("delete", StringComparison.OrdinalIgnoreCase))
                 {
@@ -1943,11 +1936,11 @@ namespace Evviria.Compatibility
                     settings.postproc.Action = ((int)PdfCompressorSettings.PostProcSettings.PostAction.Pnothing).ToString();
                 }
             }
-            else if (l.Length > 1 && l[0].Equals("moveto", StringComparison.OrdinalIgnoreCase))
+            else if (words.Length > 1 && words[0].Equals("moveto", StringComparison.OrdinalIgnoreCase))
             {
-                string p = val.Substring(val.ToLowerInvariant().IndexOf("moveto") + 7);
+                string movepath = val.Substring(val.ToLowerInvariant().IndexOf("moveto") + 7);
                 settings.postproc.Action = ((int)PdfCompressorSettings.PostProcSettings.PostAction.PMove).ToString();
-                settings.postproc.MovePath = p;
+                settings.postproc.MovePath = movepath;
             }
         }
 
@@ -1956,12 +1949,12 @@ namespace Evviria.Compatibility
         /// </summary>
         private void ConvertOnFailure(string val)
         {
-            var l = val.Split(new[] { ' ', '\t', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            if (l.Length > 1 && l[0].Equals("moveto"))
+            var words = val.Split(new[] { ' ', '\t', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length > 1 && words[0].Equals("moveto"))
             {
-                string p = val.Substring(val.IndexOf("moveto") + 7);
+                string errorpath = val.Substring(val.IndexOf("moveto") + 7);
                 settings.postproc.ErrorAction = "1";
-                settings.postproc.ErrorPath = p;
+                settings.postproc.ErrorPath = errorpath;
             }
         }
 
@@ -2198,16 +2191,16 @@ namespace Evviria.Compatibility
 
         private void ConvertOcrPageRange(string val)
         {
-            var p = val.Split(' ');
-            if (p.Length != 2)
+            var range = val.Split(' ');
+            if (range.Length != 2)
             {
                 ReportConversionError("OCR page range malformed. Using all pages", null);
                 settings.ocr.UsePageRange = "0";
                 return;
             }
             settings.ocr.UsePageRange = "1";
-            settings.ocr.PageRangeStart = p[0];
-            settings.ocr.PageRangeEnd = p[1];
+            settings.ocr.PageRangeStart = range[0];
+            settings.ocr.PageRangeEnd = range[1];
         }
 
         private void ConvertOcrAlternate(string val)
