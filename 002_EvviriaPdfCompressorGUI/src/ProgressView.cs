@@ -218,8 +218,6 @@ namespace Evviria.PdfCompressor.GUI
             }
         }
 
-        public delegate void Action();
-
         private IPdfCeJobEngine _engine;
         private System.Threading.Timer _refreshTimer;
         private object _theLock = new object();

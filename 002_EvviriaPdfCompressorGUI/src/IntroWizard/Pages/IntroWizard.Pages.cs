@@ -70,13 +70,13 @@ namespace Evviria.PdfCompressor.GUI.IntroWizard.Pages
         {
             // The quality controls are enabled for every class except black and white.
             _textSens = 60;
-            bool k = true;
+            bool qualityEnabled = true;
 
             if (radioButtonBW.Checked)
-                k = false;
+                qualityEnabled = false;
 
             UpdateQualityLabel();
-            labelQuality.Enabled = labelQualityValue.Enabled = labelLow.Enabled = trackBarQuality.Enabled = labelHigh.Enabled = k;
+            labelQuality.Enabled = labelQualityValue.Enabled = labelLow.Enabled = trackBarQuality.Enabled = labelHigh.Enabled = qualityEnabled;
         }
 
         private void trackBarQuality_Scroll(object sender, EventArgs e)
@@ -96,13 +96,11 @@ namespace Evviria.PdfCompressor.GUI.IntroWizard.Pages
         private void trackBarQuality_MouseDown(object sender, MouseEventArgs e)
         {
             //All of this stuff because on mouse-click Trackbar does not change its value (feature)
-            double d = 0;
-            int i = 0;
             // Example: a click at X=159 on a 318-wide bar gives 0.5 of the range of 10, which is
             // 5, so the value becomes 6. The result is capped at Maximum.
-            d = (e.X * 1.0) / trackBarQuality.Width * (trackBarQuality.Maximum - trackBarQuality.Minimum);
-            i = Convert.ToInt32(d) + 1;
-            trackBarQuality.Value = (i > trackBarQuality.Maximum) ? trackBarQuality.Maximum : i;
+            double steps = (e.X * 1.0) / trackBarQuality.Width * (trackBarQuality.Maximum - trackBarQuality.Minimum);
+            int value = Convert.ToInt32(steps) + 1;
+            trackBarQuality.Value = (value > trackBarQuality.Maximum) ? trackBarQuality.Maximum : value;
         }
 
         private void UpdateQualityLabel()
